@@ -4,8 +4,8 @@ using System.IO;
 
 namespace FolderCryptLib
 {
-	using SolidArchive.Zip;
-	using SolidArchive.Zip.Compression.Streams;
+	using ICSharpCode.SharpZipLib.Zip;
+	using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 	public sealed class ArchiveViewer
 	{		

@@ -5,8 +5,8 @@ using System.IO;
 namespace FolderCryptLib
 {
 	using LLCryptoLib;
-	using SolidArchive.Zip;
-	using SolidArchive.Zip.Compression.Streams;
+	using ICSharpCode.SharpZipLib.Zip;
+	using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 	/// <summary>
 	/// Zip archive building and extracting.

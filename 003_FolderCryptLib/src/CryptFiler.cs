@@ -5,7 +5,7 @@ using AxsUtils.Win32;
 using LLCryptoLib.Crypto;
 using LLCryptoLib.Shred;
 using LLCryptoLib;
-using SolidArchive;
+using ICSharpCode.SharpZipLib;
 
 namespace FolderCryptLib
 {
@@ -155,7 +155,7 @@ namespace FolderCryptLib
 		{
 			// Counts files only from the most recent extraction by the archiver, as the summary
 			// above notes.
-			get { return zip.a(); }
+			get { return zip.FileCount; }
 		}
 
 		/// <summary>
@@ -254,11 +254,11 @@ namespace FolderCryptLib
 			{
 				// The archiver log is copied even on failure, so the caller can see why extraction
 				// stopped.
-				res = zip.a(archive, destination, cbp);
-				AppendToLog(zip.c(), operationsLog);
+				res = zip.Decompress(archive, destination, cbp);
+				AppendToLog(zip.OperationsLog, operationsLog);
 				if (!res)
 				{
-					errorMsg = zip.b();
+					errorMsg = zip.ErrorMsg;
 				}
 
 				// cleanup
@@ -306,8 +306,8 @@ namespace FolderCryptLib
 
 			if (File.Exists(tempArchive))
 			{
-				res = zip.a(tempArchive, file, dir);
-				AppendToLog(zip.c(), operationsLog);
+				res = zip.DecompressFile(tempArchive, file, dir);
+				AppendToLog(zip.OperationsLog, operationsLog);
 			}
 			else
 			{

@@ -1,7 +1,7 @@
 using AxsUtils.Win32;
 using LLCryptoLib.Crypto;
 using LLCryptoLib;
-using SolidArchive;
+using ICSharpCode.SharpZipLib;
 
 namespace FolderCryptLib
 {

@@ -261,7 +261,7 @@ namespace FolderCryptLib
 
                 if (!recurseSubdirs)
                 {
-                    zip.CreateSolidArchive(solidFilename, sourceFolder, cbp, compressionLevel);
+                    zip.CreateSolidArchive(sourceFolder, solidFilename, cbp, compressionLevel);
                 }
                 else
                 {
@@ -336,11 +336,11 @@ namespace FolderCryptLib
                             Deleter fDel = new Deleter(archive.Shredding, this.operationsLog);
                             if (archive.Recurse)
                             {
-                                fDel.DeleteFolder(srcDir, cbp);
+                                fDel.DeleteFolderRecurse(srcDir, cbp);
                             }
                             else
                             {
-                                fDel.DeleteFolderShallow(srcDir, cbp);
+                                fDel.DeleteFilesOnlyRecurse(srcDir, cbp);
                             }
                         }
 

@@ -4,7 +4,7 @@ using AxsUtils;
 using AxsUtils.Win32;
 using LLCryptoLib.Crypto;
 using LLCryptoLib.Shred;
-using SolidArchive;
+using ICSharpCode.SharpZipLib;
 using LLCryptoLib;
 
 namespace FolderCryptLib

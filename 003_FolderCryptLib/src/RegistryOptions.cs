@@ -27,6 +27,26 @@ namespace FolderCryptLib
 		private Point windowLocation;
 
 		/// <summary>
+		/// Reads every option from the registry, under the value names the setters write.
+		/// </summary>
+		public RegistryOptions()
+		{
+			encryptionAlgo = GetOptionValue("Encryption", 0);
+			shreddingOption = GetOptionValue("ShreddingMethod", 0);
+			language = GetOptionValue("Lang", 0);
+			fileListView = GetOptionValue("FileView", 0);
+			compressionLevel = (sbyte)GetOptionValue("CompressionLvl", -1);
+			msk_dataLoss = GetTrueOption("LossWarning");
+			msk_toolbarText = GetTrueOption("ToolbarText");
+			msk_toolbarShow = GetTrueOption("ToolbarShow");
+			shredByDefault = GetOptionValue("DefaultShred", 0) == 1;
+			splashScreen = GetTrueOption("SplashScreen");
+			metadata = GetTrueOption("EnableMetadata");
+			clientSize = new Size(ReadWindowSize("ClientSize"));
+			windowLocation = ReadWindowSize("WindowLocation");
+		}
+
+		/// <summary>
 		/// The setters write to the registry only when the value differs from the cached field; the
 		/// field itself is never updated, so the getter keeps returning the old value and a second
 		/// set of the same value writes again.

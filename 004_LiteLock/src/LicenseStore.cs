@@ -2,6 +2,7 @@ using System;
 using Microsoft.Win32;
 using System.Text;
 using AxsUtils;
+using AxsUtils.Win32;
 using LiteLock;
 using LLCryptoLib;
 using LLCryptoLib.Crypto;
