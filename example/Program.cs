@@ -37,7 +37,7 @@ namespace Example
 				case "decrypt" when args.Length == 2:
 					Console.WriteLine(new Encryptor().Decrypt(args[1]) ?? "(null)");
 					return 0;
-				case "lock-state" when args.Length == 3 || args.Length == 4:
+				case "lock-state" when args.Length == 3:
 					return LockState(args);
 				case "register" when args.Length == 7:
 					Lock lk = new Lock(args[1], args[2]);
@@ -60,7 +60,7 @@ namespace Example
 					return 0;
 				default:
 					Console.Error.WriteLine("usage: Example.exe encrypt IN OUT | decrypt IN"
-						+ " | lock-state KEY SYSVOL [FIRST-RUN yyyy-mm-dd] | register KEY SYSVOL FIRST LAST EMAIL CODE"
+						+ " | lock-state KEY SYSVOL | register KEY SYSVOL FIRST LAST EMAIL CODE"
 						+ " | encrypt-folder FOLDER PASSWORD [AES|TripleDES] | decrypt-folder ARCHIVE PASSWORD DESTINATION [ALGORITHM]"
 						+ " | proxy APPNAME APPKEY");
 					return 2;
@@ -68,18 +68,11 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Prints the trial state; records today as the first run when it is one, as a program does,
-		/// or the given first-run date.
+		/// Prints the trial state; records today as the first run when it is one, as a program does.
 		/// </summary>
 		private static int LockState(string[] args)
 		{
 			Lock lk = new Lock(args[1], args[2]);
-			if (args.Length == 4)
-			{
-				DateTime day = DateTime.Parse(args[3]);
-				lk.SaveFirstRunDate(day.Year, day.Month, day.Day);
-				lk = new Lock(args[1], args[2]);
-			}
 			Console.WriteLine("State: " + lk.State + ", DaysUsed: " + lk.DaysUsed + ", TrialDaysLeft: " + lk.TrialDaysLeft);
 			if (lk.State == RegistrationState.FIRST_RUN)
 			{
