@@ -25,6 +25,11 @@ namespace Example
 				Console.Error.WriteLine(e.Message);
 				return 1;
 			}
+			catch (IOException e)
+			{
+				Console.Error.WriteLine(e.Message);
+				return 1;
+			}
 		}
 
 		private static int Run(string[] args)

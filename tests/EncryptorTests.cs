@@ -24,12 +24,28 @@ namespace Security.Tests
 		}
 
 		[Fact]
+		public void TextWithoutByteOrderMarkOrBeyondAsciiComesBackWhole()
+		{
+			string dir = TestDirs.Create();
+			string plain = Path.Combine(dir, "plain.txt");
+			string encrypted = Path.Combine(dir, "plain.enc");
+
+			File.WriteAllText(plain, "ok");
+			new Encryptor().Encrypt(plain, encrypted);
+			Assert.Equal("ok", new Encryptor().Decrypt(encrypted));
+
+			File.WriteAllText(plain, "Gr\u00fc\u00dfe aus K\u00f6ln", new UTF8Encoding(true));
+			new Encryptor().Encrypt(plain, encrypted);
+			Assert.Equal("Gr\u00fc\u00dfe aus K\u00f6ln", new Encryptor().Decrypt(encrypted));
+		}
+
+		[Fact]
 		public void MissingInputGivesNoOutputAndNull()
 		{
 			string dir = TestDirs.Create();
 			string output = Path.Combine(dir, "out.enc");
 
-			new Encryptor().Encrypt(Path.Combine(dir, "missing.txt"), output);
+			Assert.Throws<FileNotFoundException>(() => new Encryptor().Encrypt(Path.Combine(dir, "missing.txt"), output));
 
 			Assert.False(File.Exists(output));
 			Assert.Null(new Encryptor().Decrypt(Path.Combine(dir, "missing.enc")));

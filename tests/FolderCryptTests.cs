@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -100,6 +101,11 @@ namespace Security.Tests
 			{
 				Assert.Equal(File.ReadAllText(Path.Combine(folder, name)), File.ReadAllText(Path.Combine(dest, "docs", name)));
 			}
+
+			string small = Path.Combine(parent, "small");
+			Directory.CreateDirectory(small);
+			File.WriteAllText(Path.Combine(small, "note.txt"), Marker);
+			Assert.True(CryptFilerFactory.CreateFiler().EncryptFolder(NewArchive(small, true), Progress));
 		}
 
 		[Fact]
@@ -142,6 +148,14 @@ namespace Security.Tests
 			Assert.False(Directory.Exists(folder));
 			Assert.Contains(string.Format(StringsLib.S00059, ShredMethods.Get(AvailableShred.ThreePasses).Name), filer.Log.Cast<string>());
 
+			MakeFolder();
+			using (File.Open(Path.Combine(folder, "sub", "b.txt"), FileMode.Open, FileAccess.Read, FileShare.None))
+			{
+				Assert.False(new Deleter(AvailableShred.Zeros, new StringCollection()).DeleteFolderRecurse(new DirectoryInfo(folder), null));
+			}
+			Assert.True(File.Exists(Path.Combine(folder, "sub", "b.txt")));
+			Directory.Delete(folder, true);
+
 			File.Delete(shredded.FullName);
 			MakeFolder();
 			ArchiveInfo shallow = NewArchive(folder, false);
@@ -176,6 +190,10 @@ namespace Security.Tests
 			defaults.ClientSize = new Size(400, 300);
 			defaults.WindowLocation = new Point(10, 20);
 			defaults.PreferredListview = 3;
+			Assert.True(!defaults.AreMetadataEnabled && defaults.ShredByDefault);
+			Assert.Equal(new[] { 9, 3 }, new[] { defaults.CompressionLevel, defaults.PreferredListview });
+			Assert.Equal(new Point(10, 20), defaults.WindowLocation);
+			Assert.Equal(new Size(400, 300), defaults.ClientSize);
 
 			RegistryOptions stored = new RegistryOptions();
 			Assert.False(stored.AreMetadataEnabled || stored.SplashScreen || stored.DataLossWarning);
@@ -198,6 +216,9 @@ namespace Security.Tests
 				Thread.CurrentThread.CurrentCulture = culture;
 				Thread.CurrentThread.CurrentUICulture = uiCulture;
 			}
+
+			defaults.AreMetadataEnabled = true;
+			Assert.True(new RegistryOptions().AreMetadataEnabled);
 		}
 
 		[Fact]
@@ -239,7 +260,7 @@ namespace Security.Tests
 			CryptFileInfo unknownDir = new CryptFileInfo("Unknown", true);
 			unknownDir.NrOfFiles = 2;
 			unknownDir.CompressionLevel = 5;
-			Assert.Equal("null;2;Folder;5", unknownDir.ToStringWOAlgorithm());
+			Assert.Equal("null;2;Folder;Unknown;5", unknownDir.ToStringWOAlgorithm());
 
 			Assert.False(new CryptFileInfo(null).IsValid);
 			Assert.False(new CryptFileInfo("AES;1").IsValid);
@@ -269,6 +290,52 @@ namespace Security.Tests
 			File.WriteAllText(Path.Combine(dest, "file.txt"), "a file, not a folder");
 			Assert.False(filer.ExtractFromSolidArchive(archive, notWritable, Progress));
 			Assert.Contains(notWritable + StringsLib.S00019, filer.Log.Cast<string>());
+		}
+
+		[Fact]
+		public void TruncatedEntryHeaderOrDamagedDataFailsExtraction()
+		{
+			string path = Path.Combine(parent, "damaged" + Config.DEFAULT_EXT);
+			string temp = Filer.BuildTempDirPath(path);
+			CryptFiler filer = CryptFilerFactory.CreateFiler();
+			byte[] text = Encoding.ASCII.GetBytes(Marker);
+			foreach (bool truncate in new[] { true, false })
+			{
+				using (ZipOutputStream zip = new ZipOutputStream(File.Create(temp)))
+				{
+					foreach (string name in new[] { "a.txt", "b.txt" })
+					{
+						zip.PutNextEntry(new ZipEntry(name) { CompressionMethod = CompressionMethod.Stored });
+						zip.Write(text, 0, text.Length);
+					}
+				}
+				byte[] bytes = File.ReadAllBytes(temp);
+				if (truncate)
+				{
+					Array.Resize(ref bytes, IndexOf(bytes, Encoding.ASCII.GetBytes("PK\u0003\u0004"), 4) + 10);
+				}
+				else
+				{
+					bytes[IndexOf(bytes, text, 0) + 1] ^= 0x20;
+				}
+				File.WriteAllBytes(temp, bytes);
+
+				string dest = TestDirs.Create();
+				Assert.Equal(truncate, filer.ExtractFileFromSolidArchive("a.txt", path, dest));
+				Assert.False(filer.ExtractFromSolidArchive(new ArchiveInfo(path, new CryptFileInfo("AES;2;Folder;" + parent)), dest, Progress));
+			}
+		}
+
+		private static int IndexOf(byte[] bytes, byte[] part, int from)
+		{
+			for (int i = from; i <= bytes.Length - part.Length; i++)
+			{
+				if (bytes.Skip(i).Take(part.Length).SequenceEqual(part))
+				{
+					return i;
+				}
+			}
+			return -1;
 		}
 
 		[Fact]

@@ -77,7 +77,8 @@ namespace Security.Tests
 			Assert.Equal(new[] { "3128", "alice", "pw1" }, new[] { kept.ProxyPort, kept.ProxyUser, kept.ProxyPassword });
 
 			SetWebProxyForm cleared = Show(f => { Type(f, "http://proxy.test", "", false, "", ""); Click(f, "btnOk"); }, DialogResult.OK);
-			Assert.Equal(new[] { "80", "", "" }, new[] { cleared.ProxyPort, cleared.ProxyUser, cleared.ProxyPassword });
+			Assert.Equal("80", cleared.ProxyPort);
+			Assert.Null(cleared.ProxyUser ?? cleared.ProxyPassword);
 			Show(f => { Assert.False(Find<CheckBox>(f, "checkBox1").Checked); Click(f, "btnCancel"); }, DialogResult.Cancel);
 
 			new GetProxyAddr("Proxy Test", appKey).PxUrl = "";
@@ -107,6 +108,14 @@ namespace Security.Tests
 				Find<TextBox>(f, "txtPort").Focus();
 				Assert.NotNull(errorBox);
 				Assert.Same(address, f.ActiveControl);
+
+				errorBox = null;
+				closer.Start();
+				Button cancel = Find<Button>(f, "btnCancel");
+				cancel.Focus();
+				closer.Stop();
+				Assert.Null(errorBox);
+				Assert.Same(cancel, f.ActiveControl);
 				Click(f, "btnCancel");
 			}, DialogResult.Cancel);
 		}

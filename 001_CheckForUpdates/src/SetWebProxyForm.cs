@@ -73,7 +73,7 @@ namespace CheckForUpdates
 		{
 			get
 			{
-				if(!(checkBox1.Enabled))
+				if(!(checkBox1.Checked))
 				{
 					return null;
 				}
@@ -87,7 +87,7 @@ namespace CheckForUpdates
 		{
 			get
 			{
-				if(!(checkBox1.Enabled))
+				if(!(checkBox1.Checked))
 				{
 					return null;
 				}
@@ -161,6 +161,7 @@ namespace CheckForUpdates
 			this.btnCancel.AccessibleName = ((string)(res.GetObject("btnCancel.AccessibleName")));
 			this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles)(res.GetObject("btnCancel.Anchor")));
 			this.btnCancel.BackgroundImage = ((System.Drawing.Image)(res.GetObject("btnCancel.BackgroundImage")));
+			this.btnCancel.CausesValidation = false;
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.Dock = ((System.Windows.Forms.DockStyle)(res.GetObject("btnCancel.Dock")));
 			this.btnCancel.Enabled = ((bool)(res.GetObject("btnCancel.Enabled")));

@@ -35,6 +35,12 @@ namespace EncServiceProvider
 			}
 			catch(IOException  )
 			{
+				if (fout != null)
+				{
+					fout.Close();
+					File.Delete(outputFile);
+				}
+				throw;
 			}
 			finally
 			{
@@ -86,12 +92,14 @@ namespace EncServiceProvider
 		
 		private static string ToXString(byte[] receivedBytes)
 		{
-			char[] chars = new char[Encoding.ASCII.GetCharCount(receivedBytes)];
-			chars = Encoding.ASCII.GetChars(receivedBytes);
+			char[] chars = new char[Encoding.UTF8.GetCharCount(receivedBytes)];
+			chars = Encoding.UTF8.GetChars(receivedBytes);
 			
-			int k = chars.Length - 3;
+			// A leading byte order mark is dropped.
+			int bom = (chars.Length > 0 && chars[0] == '\uFEFF') ? 1 : 0;
+			int k = chars.Length - bom;
 			char[] tempChar = new char[k];
-			Array.Copy (chars, 3, tempChar, 0, k);
+			Array.Copy (chars, bom, tempChar, 0, k);
 			
 			chars = new char[k];
 			chars = tempChar; 
@@ -116,7 +124,7 @@ namespace EncServiceProvider
 			} 
 			catch (Exception  )
 			{
-					
+				throw;
 			} 
 			finally 
 			{

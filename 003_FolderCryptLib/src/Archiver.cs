@@ -216,7 +216,7 @@ namespace FolderCryptLib
 		/// <param name="archive">FC archive metadata info.</param>
 		/// <param name="zipDestination">Destination folder of the extracted entries.</param>
 		/// <param name="p">A callback point.</param>
-		/// <returns>True if the last extracted entry was written successfully.</returns>
+		/// <returns>True if every extracted entry was written successfully.</returns>
 		internal bool Decompress(ArchiveInfo archive, string zipDestination, CallbackPoint p)
 		{
 			bool ret = true;
@@ -310,9 +310,8 @@ namespace FolderCryptLib
 							}
 						}
 
-						// Only the result of the last entry survives in ret, so an earlier failed
-						// entry is not reported if a later one succeeds.
-						ret = UncompressSingleEntry(ref s, entry, localEntryDest);
+						// A failed entry keeps ret false while the later entries are still extracted.
+						ret = UncompressSingleEntry(ref s, entry, localEntryDest) && ret;
 					}
 
 					fileCount = nr;
@@ -369,8 +368,8 @@ namespace FolderCryptLib
 			ZipEntry localEntry = null;
 			try
 			{
-				// A ZipException here yields a null entry, which ends the caller's loop as if the
-				// archive were finished; the error is only recorded in errorMsg.
+				// A ZipException here is recorded and thrown on, so the caller's extraction fails
+				// instead of ending as if the archive were finished.
 				localEntry = inputStream.GetNextEntry();
 				this.errorMsg = string.Empty;
 			}
@@ -379,6 +378,7 @@ namespace FolderCryptLib
 				string errMsg = string.Format(StringsLib.S00058, " ", z.Message);
 				this.operationsLog.Add(errMsg);
 				this.errorMsg = errMsg;
+				throw new FolderCryptException(errMsg, z);
 			}
 
 			return localEntry;
@@ -406,8 +406,7 @@ namespace FolderCryptLib
 					if (entry.Name.Equals(fileName))
 					{
 						// uncompress given entry
-						UncompressSingleEntry(ref s, entry, extractToPath);
-						retVal = true;
+						retVal = UncompressSingleEntry(ref s, entry, extractToPath);
 						break;
 					}
 				}
@@ -600,8 +599,14 @@ namespace FolderCryptLib
 
 			// Finish writes the zip central directory; closing without it would leave an
 			// unreadable archive.
-			zipOutputStream.Finish();
-			zipOutputStream.Close();
+			try
+			{
+				zipOutputStream.Finish();
+			}
+			finally
+			{
+				zipOutputStream.Close();
+			}
 		}
 
 		/// <summary>

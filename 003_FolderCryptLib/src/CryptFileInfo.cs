@@ -183,8 +183,9 @@ namespace FolderCryptLib
 			buff.Append(";");
 			buff.Append(tKind);
 
-			// Directory "Unknown" is left out so the string keeps the older three-field layout.
-			if (this.initialDirectory != "Unknown")  // old style archives
+			// Directory "Unknown" is left out so the string keeps the older three-field layout,
+			// unless a compression level follows it.
+			if (this.initialDirectory != "Unknown" || compressionLevel > 0)  // old style archives
 			{
 				buff.Append(";");
 				buff.Append(this.initialDirectory);

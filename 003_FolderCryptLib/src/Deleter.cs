@@ -74,10 +74,10 @@ namespace FolderCryptLib
 			try
 			{
 				// Subfolders are emptied and removed first so that deleteEmptyFolder finds this
-				// folder empty. A failure in a subfolder's call is not returned here.
+				// folder empty. A failure in a subfolder's call is returned here too.
 				DirectoryInfo[] dirs = di.GetDirectories();
 				foreach (DirectoryInfo d in dirs)
-					DeleteFolderRecurse(d, cbp);
+					res = DeleteFolderRecurse(d, cbp) && res;
 
 				// When all the dirs are empty.. it's this call's turn
 			
@@ -172,11 +172,13 @@ namespace FolderCryptLib
 					msg.Append(StringsLib.S00028);
 					msg.Append(ex.Message);
 					msg.Append(")");
+					m_operationsLog.Add(msg.ToString());
+					throw;
 				}
 			}
 			else
 			{
-				// Unlike the shredding branch, an exception here is not caught and goes up to
+				// As in the shredding branch, once logged there, an exception here goes up to
 				// DeleteFolderRecurse.
 				di.Delete();
 				msg.Append(StringsLib.S00029);

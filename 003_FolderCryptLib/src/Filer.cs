@@ -91,7 +91,7 @@ namespace FolderCryptLib
                     // proves it is writable and unlocked.
                     if ( (fInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                     {
-                        fInfo.Attributes = FileAttributes.Normal;
+                        fInfo.Attributes &= ~FileAttributes.ReadOnly;
                     }
 
                     FileStream stream = fInfo.Open(FileMode.Append, FileAccess.Write);
@@ -156,6 +156,11 @@ namespace FolderCryptLib
                     }
                 }
                 catch (IOException e)
+                {
+                    errorMsg = e.Message;
+                    retVal = false;
+                }
+                catch (UnauthorizedAccessException e)
                 {
                     errorMsg = e.Message;
                     retVal = false;
@@ -273,8 +278,8 @@ namespace FolderCryptLib
                 FileInfo solidFileInfo = new FileInfo(solidFilename);
                 if (solidFileInfo.Exists)
                 {
-                    // Returns the solid archive size in KB, so an archive under 1024 bytes gives 0
-                    // and the caller treats it as a failure.
+                    // Returns the solid archive size in KB, so an archive under 1024 bytes gives 0;
+                    // only -1 means failure.
                     numberOfFiles = (int)(solidFileInfo.Length / 1024);
                 }
 
@@ -305,7 +310,7 @@ namespace FolderCryptLib
 
             int tempSize = CreateSolidArchive(srcDir.FullName, cbp, archive.Recurse, archive.Metadata.CompressionLevel);
             
-            if (tempSize > 0)
+            if (tempSize >= 0)
             {
                 // file nr update
                 int nrOfFiles = zip.FileCount;

@@ -47,9 +47,8 @@ namespace FolderCryptLib
 		}
 
 		/// <summary>
-		/// The setters write to the registry only when the value differs from the cached field; the
-		/// field itself is never updated, so the getter keeps returning the old value and a second
-		/// set of the same value writes again.
+		/// The setters write to the registry only when the value differs from the cached field, and
+		/// then update the field.
 		/// </summary>
 		public bool AreMetadataEnabled
 		{
@@ -63,6 +62,7 @@ namespace FolderCryptLib
 						strValue = "0";
 					}
 					WinRegistry.SetHKCUValue(OptionsKey, "EnableMetadata", strValue);
+					metadata = value;
 				}
 			}
 			get { return metadata; }
@@ -80,6 +80,7 @@ namespace FolderCryptLib
 						strValue = "0";
 					}
 					WinRegistry.SetHKCUValue(OptionsKey, "SplashScreen", strValue);
+					splashScreen = value;
 				}
 			}
 			get { return splashScreen; }
@@ -117,6 +118,7 @@ namespace FolderCryptLib
 						strValue = "1";
 
 					WinRegistry.SetHKCUValue(OptionsKey, "LossWarning", strValue);
+					msk_dataLoss = value;
 				}
 			}
 			get { return msk_dataLoss; }
@@ -130,6 +132,7 @@ namespace FolderCryptLib
 				// window location.
 				Point pos = new Point(value.Width, value.Height);
 				WriteWindowSize("ClientSize", pos);
+				clientSize = value;
 			}
 			get
 			{
@@ -158,6 +161,7 @@ namespace FolderCryptLib
 					}
 
 					WinRegistry.SetHKCUValue(OptionsKey, "ToolbarShow", strValue);
+					msk_toolbarShow = value;
 				}
 			}
 			get { return msk_toolbarShow; }
@@ -176,6 +180,7 @@ namespace FolderCryptLib
 					}
 
 					WinRegistry.SetHKCUValue(OptionsKey, "ToolbarText", strValue);
+					msk_toolbarText = value;
 				}
 			}
 			get { return msk_toolbarText; }
@@ -208,6 +213,7 @@ namespace FolderCryptLib
 			{
 				string strValue = Convert.ToString(value);
 				WinRegistry.SetHKCUValue(OptionsKey, "CompressionLvl", strValue);
+				compressionLevel = value;
 			}
 			get { return compressionLevel; }
 		}
@@ -225,6 +231,7 @@ namespace FolderCryptLib
 					}
 
 					WinRegistry.SetHKCUValue(OptionsKey, "DefaultShred", strValue);
+					shredByDefault = value;
 				}
 			}
 			get { return shredByDefault; }
@@ -232,7 +239,7 @@ namespace FolderCryptLib
 
 		public Point WindowLocation
 		{
-			set { WriteWindowSize("WindowLocation", value); }
+			set { WriteWindowSize("WindowLocation", value); windowLocation = value; }
 			get { return windowLocation; }
 		}
 
@@ -241,6 +248,7 @@ namespace FolderCryptLib
 			set
 			{
 				WinRegistry.SetHKCUValue(OptionsKey, "FileView", Convert.ToString(value));
+				fileListView = value;
 			}
 			get { return fileListView; }
 		}
@@ -249,8 +257,7 @@ namespace FolderCryptLib
 
 		private void WriteWindowSize(string key, Point size)
 		{
-			// Stored as "X-Y", for example "800-600". A negative coordinate such as -8 gives
-			// "-8-600", which ReadWindowSize splits into an empty first part and fails to parse.
+			// Stored as "X-Y", for example "800-600"; a negative coordinate gives "-8-600".
 			string value = String.Format("{0}-{1}", size.X, size.Y);
 			WinRegistry.SetHKCUValue(OptionsKey, key, value);
 		}
@@ -261,9 +268,10 @@ namespace FolderCryptLib
 			try
 			{
 				string eValue = WinRegistry.GetHKCUValue(OptionsKey, key);
-				string[] values = eValue.Split('-');
-				xy.X = Int32.Parse(values[0]);
-				xy.Y = Int32.Parse(values[1]);
+				// The separator is the first '-' after the first character, which may be a minus sign.
+				int separator = eValue.IndexOf('-', 1);
+				xy.X = Int32.Parse(eValue.Substring(0, separator));
+				xy.Y = Int32.Parse(eValue.Substring(separator + 1));
 			}
 			catch (Exception)
 			{

@@ -93,6 +93,8 @@ namespace LLCryptoLib.Shred
 		/// <summary>Renames the empty folder to a random name, deletes it and returns that name.</summary>
 		public string WipeEmptyDir(DirectoryInfo dir)
 		{
+			if (dir.GetFileSystemInfos().Length > 0)
+				throw new IOException("The folder is not empty: " + dir.FullName);
 			StringBuilder name = new StringBuilder();
 			for (int i = 0; i < 12; i++)
 			{
