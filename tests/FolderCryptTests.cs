@@ -310,13 +310,14 @@ namespace Security.Tests
 					}
 				}
 				byte[] bytes = File.ReadAllBytes(temp);
+				string raw = Encoding.ASCII.GetString(bytes);
 				if (truncate)
 				{
-					Array.Resize(ref bytes, IndexOf(bytes, Encoding.ASCII.GetBytes("PK\u0003\u0004"), 4) + 10);
+					Array.Resize(ref bytes, raw.IndexOf("PK\u0003\u0004", 4) + 10);
 				}
 				else
 				{
-					bytes[IndexOf(bytes, text, 0) + 1] ^= 0x20;
+					bytes[raw.IndexOf(Marker) + 1] ^= 0x20;
 				}
 				File.WriteAllBytes(temp, bytes);
 
@@ -324,18 +325,6 @@ namespace Security.Tests
 				Assert.Equal(truncate, filer.ExtractFileFromSolidArchive("a.txt", path, dest));
 				Assert.False(filer.ExtractFromSolidArchive(new ArchiveInfo(path, new CryptFileInfo("AES;2;Folder;" + parent)), dest, Progress));
 			}
-		}
-
-		private static int IndexOf(byte[] bytes, byte[] part, int from)
-		{
-			for (int i = from; i <= bytes.Length - part.Length; i++)
-			{
-				if (bytes.Skip(i).Take(part.Length).SequenceEqual(part))
-				{
-					return i;
-				}
-			}
-			return -1;
 		}
 
 		[Fact]
