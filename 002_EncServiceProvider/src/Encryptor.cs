@@ -60,7 +60,7 @@ namespace EncServiceProvider
 				fin = new FileStream(inputFile,FileMode.Open,FileAccess.Read) ;
 				fout = new MemoryStream() ;
 				byte[] decryptBytes = DecryptStream(fout,fin);
-				decryptedString = ToXString(decryptBytes);
+				decryptedString = BytesToString(decryptBytes);
 			}
 			catch(IOException  )
 			{
@@ -79,18 +79,18 @@ namespace EncServiceProvider
 			byte[] temp = Encoding.ASCII.GetBytes("ENCRYPTION_PASSPHRASE_PLACEHOLDER");
 			SHA384Managed sha = new SHA384Managed();
 			sha.ComputeHash(temp);
-			byte[] Key = sha.Hash;
+			byte[] hash = sha.Hash;
 			for(int i=0 ; i < keySize  ; i++)
 			{
-				maKey[i] = Key[i];
+				maKey[i] = hash[i];
 			}
 			for(int i=keySize; i<keySize + blockSize ; i++)
 			{
-				maIV[i - keySize] = Key[i];
+				maIV[i - keySize] = hash[i];
 			}
 		}
 		
-		private static string ToXString(byte[] receivedBytes)
+		private static string BytesToString(byte[] receivedBytes)
 		{
 			char[] chars = new char[Encoding.UTF8.GetCharCount(receivedBytes)];
 			chars = Encoding.UTF8.GetChars(receivedBytes);

@@ -21,7 +21,7 @@ namespace FolderCryptLib
 		private int count;
 
 		/// <summary>
-		/// Create an object to delete folderj and files recursively
+		/// Create an object to delete folders and files recursively
 		/// </summary>
 		/// <param name="shredding">The method to be used</param>
 		/// <param name="operationsLog">Collection that would be appended with

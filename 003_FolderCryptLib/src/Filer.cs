@@ -258,7 +258,7 @@ namespace FolderCryptLib
         protected int CreateSolidArchive(string sourceFolder, CallbackPoint cbp,
             bool recurseSubdirs, int compressionLevel)
         {
-            int numberOfFiles = -1;
+            int archiveSizeKB = -1;
             try
             {
                 // temp filename
@@ -280,7 +280,7 @@ namespace FolderCryptLib
                 {
                     // Returns the solid archive size in KB, so an archive under 1024 bytes gives 0;
                     // only -1 means failure.
-                    numberOfFiles = (int)(solidFileInfo.Length / 1024);
+                    archiveSizeKB = (int)(solidFileInfo.Length / 1024);
                 }
 
                 AppendToLog(zip.OperationsLog, this.operationsLog);
@@ -288,9 +288,9 @@ namespace FolderCryptLib
             catch (Exception ex)
             {
                 this.operationsLog.Add(StringsLib.S00037 + ex.Message);
-                numberOfFiles = -1; // Display a zero bar with this value
+                archiveSizeKB = -1; // Display a zero bar with this value
             }
-            return numberOfFiles;
+            return archiveSizeKB;
         }
         
         /// <summary>

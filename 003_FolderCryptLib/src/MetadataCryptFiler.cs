@@ -186,21 +186,21 @@ namespace FolderCryptLib
 			if (File.Exists(archive.FullName))
 			{
 				// Add the metadata to the destination .fcr
-				MetaBinary aeo = new MetaBinary(archive.FullName);
+				MetaBinary metaBinary = new MetaBinary(archive.FullName);
 
-				string metadatawithal;
+				string metadataLine;
 				// Leaving out the algorithm means a later Decrypt with a null method fails with
 				// the "no metadata" path only when no metadata exists, otherwise CryptFileInfo
 				// decides.
 				if (addAlgorithm)
 				{
-					metadatawithal = archive.Metadata.ToString();
+					metadataLine = archive.Metadata.ToString();
 				}
 				else
 				{ // Metadata without algorithm.
-					metadatawithal = archive.Metadata.ToStringWOAlgorithm();
+					metadataLine = archive.Metadata.ToStringWOAlgorithm();
 				}
-				aeo.AddMetaBinary(metadatawithal);
+				metaBinary.AddMetaBinary(metadataLine);
 			}
 			else
 			{

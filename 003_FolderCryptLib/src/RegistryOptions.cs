@@ -42,8 +42,8 @@ namespace FolderCryptLib
 			shredByDefault = GetOptionValue("DefaultShred", 0) == 1;
 			splashScreen = GetTrueOption("SplashScreen");
 			metadata = GetTrueOption("EnableMetadata");
-			clientSize = new Size(ReadWindowSize("ClientSize"));
-			windowLocation = ReadWindowSize("WindowLocation");
+			clientSize = new Size(ReadPoint("ClientSize"));
+			windowLocation = ReadPoint("WindowLocation");
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace FolderCryptLib
 				// Size is stored as "Width-Height" through the same point format used for the
 				// window location.
 				Point pos = new Point(value.Width, value.Height);
-				WriteWindowSize("ClientSize", pos);
+				WritePoint("ClientSize", pos);
 				clientSize = value;
 			}
 			get
@@ -239,7 +239,7 @@ namespace FolderCryptLib
 
 		public Point WindowLocation
 		{
-			set { WriteWindowSize("WindowLocation", value); windowLocation = value; }
+			set { WritePoint("WindowLocation", value); windowLocation = value; }
 			get { return windowLocation; }
 		}
 
@@ -255,14 +255,14 @@ namespace FolderCryptLib
 
 		#region "Helper functions"
 
-		private void WriteWindowSize(string key, Point size)
+		private void WritePoint(string key, Point point)
 		{
 			// Stored as "X-Y", for example "800-600"; a negative coordinate gives "-8-600".
-			string value = String.Format("{0}-{1}", size.X, size.Y);
+			string value = String.Format("{0}-{1}", point.X, point.Y);
 			WinRegistry.SetHKCUValue(OptionsKey, key, value);
 		}
 
-		private Point ReadWindowSize(string key)
+		private Point ReadPoint(string key)
 		{
 			Point xy = new Point(0, 0);
 			try
