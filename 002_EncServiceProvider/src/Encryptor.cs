@@ -92,18 +92,14 @@ namespace EncServiceProvider
 		
 		private static string BytesToString(byte[] receivedBytes)
 		{
-			char[] chars = new char[Encoding.UTF8.GetCharCount(receivedBytes)];
-			chars = Encoding.UTF8.GetChars(receivedBytes);
+			char[] chars = Encoding.UTF8.GetChars(receivedBytes);
 			
 			// A leading byte order mark is dropped.
 			int bom = (chars.Length > 0 && chars[0] == '\uFEFF') ? 1 : 0;
 			int k = chars.Length - bom;
 			char[] tempChar = new char[k];
 			Array.Copy (chars, bom, tempChar, 0, k);
-			
-			chars = new char[k];
-			chars = tempChar; 
-			return new string(chars);
+			return new string(tempChar);
 		}
 
 		private void EncryptStream(FileStream fout, FileStream fin)
@@ -121,10 +117,6 @@ namespace EncServiceProvider
 					cStream.Write(buffer,0,bytesRead);
 					totalBytesRead += bytesRead;
 				}
-			} 
-			catch (Exception  )
-			{
-				throw;
 			} 
 			finally 
 			{

@@ -142,8 +142,7 @@ namespace FolderCryptLib
 					ZipEntry entry = new ZipEntry(localName);
 					// The entry keeps the source file's last write time rather than the time of
 					// archiving.
-					DateTime modTime = new FileInfo(files[i]).LastWriteTime;
-					entry.DateTime = modTime;
+					entry.DateTime = new FileInfo(files[i]).LastWriteTime;
 
 					zipStream.PutNextEntry(entry);
 					zipStream.Write(buffer, 0, buffer.Length);
@@ -574,9 +573,7 @@ namespace FolderCryptLib
 			// Every new output stream resets the file counter, so FileCount covers only the
 			// archive created most recently.
 			this.fileCount = 0;
-			ZipOutputStream zipStream = null;
-
-			zipStream = new ZipOutputStream(File.Create(createdArchivePath));
+			ZipOutputStream zipStream = new ZipOutputStream(File.Create(createdArchivePath));
 			zipStream.SetLevel(compressionLevel);
 
 			string fileName = Path.GetFileNameWithoutExtension(createdArchivePath);

@@ -58,8 +58,6 @@ namespace FolderCryptLib
 			try
 			{
 				Extract(infostring);
-				string debugMsg = String.Format(">>> Metadata: Algorithm={0}, Nr.OfFiles={1}, FileOrFolder={2}, InitialDir={3}, CompressionLevel={4}", 
-					this.algorithmInstance, this.filesInArchive, FileOrFolder, this.initialDirectory, this.compressionLevel);
 
 				// Any parse failure, including fewer than three fields, leaves the metadata marked
 				// invalid instead of throwing.
@@ -173,15 +171,12 @@ namespace FolderCryptLib
 		private string BuildStream(string algo)
 		{
 			StringBuilder buff = new StringBuilder();
-			string tAlgo = algo;
-			string tNrOfFiles = Convert.ToString(this.filesInArchive);
-			string tKind = FileOrFolder;
 
-			buff.Append(tAlgo);
+			buff.Append(algo);
 			buff.Append(";");
-			buff.Append(tNrOfFiles);
+			buff.Append(Convert.ToString(this.filesInArchive));
 			buff.Append(";");
-			buff.Append(tKind);
+			buff.Append(FileOrFolder);
 
 			// Directory "Unknown" is left out so the string keeps the older three-field layout,
 			// unless a compression level follows it.
@@ -233,7 +228,7 @@ namespace FolderCryptLib
 
 				try 
 				{
-					filesInArchive = Int32.Parse((string)tokens[1]);				//Nr. of Files		                    
+					filesInArchive = Int32.Parse(tokens[1]);				//Nr. of Files		                    
 				}
 				catch (FormatException f)
 				{
@@ -260,7 +255,7 @@ namespace FolderCryptLib
 			
 				if (tokens.Length > 3)											//initialDirectory
 				{
-					this.initialDirectory = (string) tokens[3];
+					this.initialDirectory = tokens[3];
 				}
 				else
 				{

@@ -73,7 +73,6 @@ namespace FolderCryptLib
 			// generation or decryption reports failure.
 			bool success = true;
 			string decryptedArchive = null;
-			IStreamAlgorithm alg = method;
 
 			try
 			{
@@ -97,12 +96,12 @@ namespace FolderCryptLib
 					}
 				}
 
-				// alg is used without a null check, so this filer needs the caller to supply the
+				// method is used without a null check, so this filer needs the caller to supply the
 				// algorithm; a null method ends in the catch block and returns false.
-				operationsLog.Add(StringsLib.S00055 + alg.ToString() + "...");
+				operationsLog.Add(StringsLib.S00055 + method.ToString() + "...");
 
 				// Initialize a new StreamCrypter, with the algorithm specified
-				StreamCrypter crypter = new StreamCrypter(alg);
+				StreamCrypter crypter = new StreamCrypter(method);
 
 				// set up crypto options
 				crypter.GenerateKeys(password);

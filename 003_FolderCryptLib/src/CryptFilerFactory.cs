@@ -23,14 +23,11 @@ namespace FolderCryptLib
 		/// <returns></returns>
 		private static CryptFiler CreateFromOptions()
 		{
-			CryptFiler c = null;
 			RegistryOptions options = new RegistryOptions();
 
 			// Always returns the metadata filer; the registry option only decides whether the
 			// algorithm is written into the metadata, not whether metadata is used.
-			c = new MetadataCryptFiler(options.AreMetadataEnabled);
-
-			return c;
+			return new MetadataCryptFiler(options.AreMetadataEnabled);
 		}
 
 
